@@ -1,6 +1,6 @@
 using GameLauncher.Common;
 using GameLauncher.Launcher;
-using Protocols.NetworkProtocolData;
+using static Protocols.NetworkProtocolData;
 using System.Diagnostics;
 using System.Net.Http;
 using System.Runtime.InteropServices;
@@ -1459,6 +1459,9 @@ namespace GameLauncher
 
         public bool checkSelectIndex(ref long nSelectIdx)
         {
+            if (combox_selectServer.SelectedItem is not ServerItemData server)
+                return false;
+            nSelectIdx = server.Id;
             return true;
         }
 

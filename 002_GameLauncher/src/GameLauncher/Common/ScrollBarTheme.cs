@@ -12,7 +12,7 @@ internal static class ScrollBarTheme
 
     public static void TryApplyExplorerTheme(nint hwnd)
     {
-        if (hwnd == nint.Zero)
+        if (hwnd == 0)
             return;
         try
         {

@@ -118,7 +118,7 @@ internal sealed class TechPanel : Panel
         base.OnPaint(e);
     }
 
-    private static GraphicsPath RoundedRect(Rectangle rect, int radius)
+    internal static GraphicsPath RoundedRect(Rectangle rect, int radius)
     {
         // r is the arc diameter. A radius of 0 or less yields a plain rectangle.
         int r = Math.Max(0, radius) * 2;
