@@ -161,7 +161,7 @@ namespace YooAsset
 		public int TotalDownloadCount { get; }
 		public long TotalDownloadBytes { get; }
 		public int CurrentDownloadCount => _currentCount;
-		public long CurrentDownloadBytes => Interlocked.Read(ref _currentBytes);
+		public long CurrentDownloadBytes => _currentBytes;
 		public Action<string, string> DownloadErrorCallback { get; set; }
 		public Action<int, int, long, long> DownloadUpdateCallback { get; set; }
 
@@ -194,9 +194,13 @@ namespace YooAsset
 								Post(() => DownloadErrorCallback?.Invoke(file.Name, error));
 								return;
 							}
-							int count = Interlocked.Increment(ref _currentCount);
-							long bytes = Interlocked.Add(ref _currentBytes, file.Size);
-							Post(() => DownloadUpdateCallback?.Invoke(TotalDownloadCount, count, TotalDownloadBytes, bytes));
+							// Counted and posted under one lock, so the updates arrive in order.
+							lock (_files)
+							{
+								int count = ++_currentCount;
+								long bytes = _currentBytes += file.Size;
+								Post(() => DownloadUpdateCallback?.Invoke(TotalDownloadCount, count, TotalDownloadBytes, bytes));
+							}
 						}
 						finally
 						{

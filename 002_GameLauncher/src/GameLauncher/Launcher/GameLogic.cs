@@ -190,8 +190,8 @@ public class GameLogic
     private void onPatchFailed(string reason)
     {
         SimpleLogger.log(reason, "ERROR");
-        _view?.ShowMessageBox(reason, () => { });
         _view?.enableUICtrl(true);
+        _view?.ShowMessageBox(reason, () => { });
     }
 
     /// <summary>
