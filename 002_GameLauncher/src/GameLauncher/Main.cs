@@ -103,9 +103,12 @@ namespace GameLauncher
 
             if (result == DialogResult.Yes)
             {
-                // If parsing fails, nChannel stays 0. That 0 is then written to the config and
-                // used as the request channel.
-                int.TryParse(edit_channel.Text, out int nChannel);
+                // Text that is not a number is rejected, and the saved channel stays.
+                if (!int.TryParse(edit_channel.Text, out int nChannel))
+                {
+                    setStateText("端口号无效，请重新输入！");
+                    return;
+                }
                 GameLogic.Instance.writeChannelToCfg(nChannel);
                 global::Common.HttpRequest.channel = nChannel.ToString();
                 // The server list is reloaded with the new channel. The false flag makes

@@ -154,7 +154,7 @@ namespace GameLauncher.Common
             Dictionary<string, string> section_;
             if (!ini.ContainsKey(section))
             {
-                section_ = new Dictionary<string, string>();
+                section_ = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
                 ini.Add(section, section_);
             }
             else

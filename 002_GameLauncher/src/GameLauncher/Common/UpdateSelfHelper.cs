@@ -32,13 +32,19 @@ namespace GameLauncher.Common
                 var filePath = currentProcess.MainModule.FileName;
 
                 // After an update, the temp copy used to do the swap is left behind and is deleted
-                // on the next normal start.
+                // on a normal start; while that copy is still running it stays for a later start.
                 String backupToRemove = Path.Combine(Path.GetDirectoryName(filePath),
                     Path.GetFileNameWithoutExtension(filePath) + "_temp" + Path.GetExtension(filePath));
                 if (File.Exists(backupToRemove))
                 {
                     Utils.RemoveReadOnlyAttribute(backupToRemove);
-                    File.Delete(backupToRemove);
+                    try
+                    {
+                        File.Delete(backupToRemove);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
 
                 // When the .bak path is absolute, Path.Combine returns it unchanged, so this is
@@ -160,7 +166,7 @@ namespace GameLauncher.Common
                 });
 
                 SimpleLogger.log("更新完成，启动新版本程序", "INFO");
-                // The temp copy exits, and the relaunched exe deletes it on startup.
+                // The temp copy exits, and the relaunched exe tries to delete it on startup.
                 Environment.Exit(0);
             }
             catch (Exception ex)
