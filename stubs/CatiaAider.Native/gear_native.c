@@ -1,8 +1,9 @@
 /*
  * Stand-in for the maker's native gear engine (EX\Native\CatiaAider.Native.dll), which no registry
  * serves. It computes plain involute geometry for the five exports that GearToothMath.CatiaNative.cs
- * declares, with the struct layouts declared there (natural C alignment matches
- * LayoutKind.Sequential). Angles are in radians; inv a = tan a - a.
+ * declares and the pair geometry that GearGeometryService.cs calls, with the struct layouts
+ * declared there (natural C alignment matches LayoutKind.Sequential). Angles are in radians,
+ * except in the pair geometry, which takes and gives degrees; inv a = tan a - a.
  */
 #include <math.h>
 #include <stdint.h>
@@ -250,4 +251,103 @@ void FreeSlotProfile(NativeSlotProfile *profile)
 void FreePointBuffer(NativePoint *points)
 {
     free(points);
+}
+
+/* Field names as GearGeometryService declares them; the comments give what it puts in them. */
+typedef struct {
+    int32_t Teeth1, Teeth2;
+    double Module;          /* mn */
+    double PressureAngle;   /* alpha_n */
+    double Addendum;        /* ha* */
+    double Dedendum;        /* c* */
+    double FaceWidth;       /* rho_fP */
+    int32_t ProfileShift1;  /* root fillet profile flag */
+    int32_t ProfileShift2;  /* 1: the centre distance is given and the shift sum follows from it */
+    double Power;           /* centre distance a, when given */
+    double Speed;           /* sum of the profile shifts, when a is not given */
+    double ToothRootRadius; /* non-corrected centre distance */
+    double ToothTipRadius;  /* beta */
+    int32_t TwistDirection;
+    double Tolerance;
+} NativeGearInput;
+
+typedef struct {
+    int32_t ToothCount;
+    double VirtualToothCount, PitchDiameter, TipDiameter, RootDiameter, AddendumHeight,
+        DedendumHeight, ToothHeight, TipPressureAngle, ToothThickness, BaseHeight, ChordThickness,
+        ChordHeight;
+    int32_t SpanTeethCount;
+    double SpanMeasurement;
+} GearDimensions;
+
+typedef struct {
+    double TransverseModule, AlphaT, AlphaTPrime, BetaB, StandardCenterDistance, CenterDistance,
+        CenterDistanceShift, CenterDistanceDelta, ProfileShiftSum, EpsAlpha, EpsBeta,
+        TotalContactRatio;
+    GearDimensions Gear1, Gear2;
+} NativePairResult;
+
+static void gear_dimensions(GearDimensions *g, int z, double x, double mt, double betaB, double beta,
+                            const NativeGearInput *in)
+{
+    memset(g, 0, sizeof *g);
+    g->ToothCount = z;
+    g->VirtualToothCount = z / (cos(betaB) * cos(betaB) * cos(beta));
+    g->PitchDiameter = z * mt;
+    g->AddendumHeight = in->Module * (in->Addendum + x);
+    g->DedendumHeight = in->Module * (in->Addendum + in->Dedendum - x);
+    g->ToothHeight = g->AddendumHeight + g->DedendumHeight;
+    g->TipDiameter = g->PitchDiameter + 2 * g->AddendumHeight;
+    g->RootDiameter = g->PitchDiameter - 2 * g->DedendumHeight;
+}
+
+/* An external pair. The shift sum is split evenly between the two gears. A gear with fewer teeth
+ * than undercut allows fails with status 1, errorScales holding the smallest count that does. */
+int CalculateGearPairGeometry(const NativeGearInput *in, NativePairResult *out, double *errorScales,
+                              uint16_t *error, int errorCapacity)
+{
+    const double deg = M_PI / 180.0;
+    double an = in->PressureAngle * deg, beta = in->ToothTipRadius * deg;
+    double mt = in->Module / cos(beta);
+    double at = atan(tan(an) / cos(beta));
+    double zSum = in->Teeth1 + in->Teeth2;
+    double a0 = mt * zSum / 2.0, awt, xSum;
+    memset(out, 0, sizeof *out);
+    *errorScales = 0;
+    if (!(in->Module > 0) || in->Teeth1 < 1 || in->Teeth2 < 1)
+        return fail(error, errorCapacity, GEAR_INVALID_INPUT, "mn and both tooth counts must be positive");
+    if (in->ProfileShift2) {
+        if (!(in->Power > a0 * cos(at)))
+            return fail(error, errorCapacity, GEAR_INVALID_INPUT, "centre distance is too small");
+        awt = acos(a0 * cos(at) / in->Power);
+        xSum = (inv(awt) - inv(at)) * zSum / (2.0 * tan(an));
+    } else {
+        xSum = in->Speed;
+        double target = inv(at) + 2.0 * xSum * tan(an) / zSum;
+        awt = at;
+        for (int i = 0; i < 50; i++)
+            awt -= (inv(awt) - target) / (tan(awt) * tan(awt));
+    }
+    double zMin = 2.0 * (in->Addendum - xSum / 2.0) * cos(beta) / (sin(at) * sin(at));
+    if (in->Teeth1 < zMin || in->Teeth2 < zMin) {
+        *errorScales = ceil(zMin);
+        return fail(error, errorCapacity, GEAR_INVALID_INPUT, "undercut");
+    }
+    out->TransverseModule = mt;
+    out->AlphaT = at / deg;
+    out->AlphaTPrime = awt / deg;
+    out->BetaB = asin(sin(beta) * cos(an)) / deg;
+    out->StandardCenterDistance = a0;
+    out->CenterDistance = a0 * cos(at) / cos(awt);
+    out->CenterDistanceDelta = out->CenterDistance - a0;
+    out->CenterDistanceShift = out->CenterDistanceDelta / in->Module;
+    out->ProfileShiftSum = xSum;
+    gear_dimensions(&out->Gear1, in->Teeth1, xSum / 2.0, mt, out->BetaB * deg, beta, in);
+    gear_dimensions(&out->Gear2, in->Teeth2, xSum / 2.0, mt, out->BetaB * deg, beta, in);
+    double ra1 = out->Gear1.TipDiameter / 2, rb1 = out->Gear1.PitchDiameter * cos(at) / 2;
+    double ra2 = out->Gear2.TipDiameter / 2, rb2 = out->Gear2.PitchDiameter * cos(at) / 2;
+    out->EpsAlpha = (sqrt(ra1 * ra1 - rb1 * rb1) + sqrt(ra2 * ra2 - rb2 * rb2)
+                     - out->CenterDistance * sin(awt)) / (M_PI * mt * cos(at));
+    out->TotalContactRatio = out->EpsAlpha + out->EpsBeta;
+    return GEAR_OK;
 }

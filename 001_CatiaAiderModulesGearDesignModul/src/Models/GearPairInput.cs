@@ -61,5 +61,20 @@ namespace CatiaAider.Modules.GearDesignModule.Models
         /// Với gear thường thì phải truyền giá trị này.
         /// </summary>
         public double? ExactA { get; set; }
+
+        /// <summary>
+        /// Có dùng biên dạng lượn chân răng hay không.
+        /// </summary>
+        public bool RootFilletProfile { get; set; }
+
+        /// <summary>
+        /// Khoảng cách trục chưa hiệu chỉnh.
+        /// </summary>
+        public double NonCorrectedCenterDistance { get; set; }
+
+        /// <summary>
+        /// Hướng xoắn răng.
+        /// </summary>
+        public int TwistDirection { get; set; }
     }
 }

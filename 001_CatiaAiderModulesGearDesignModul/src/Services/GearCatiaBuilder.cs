@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CatiaAider.Modules.GearDesignModule.Models;
-using GearToothMath;
+using static CatiaAider.Modules.GearDesignModule.Services.GearToothMath;
 using INFITF;
 using MECMOD;
 

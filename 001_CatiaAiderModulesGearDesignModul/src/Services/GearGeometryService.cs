@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using CatiaAider.Modules.GearDesignModule.Models;
-using GearToothMath;
+using static CatiaAider.Modules.GearDesignModule.Services.GearToothMath;
 
 namespace CatiaAider.Modules.GearDesignModule.Services;
 
@@ -97,19 +97,19 @@ public class GearGeometryService
         // assigned here, so it is passed as 0.
         var nativeInput = new NativeGearInput
         {
-            Teeth1 = input.Gear1.Teeth,
-            Teeth2 = input.Gear2.Teeth,
-            Module = input.Module,
-            PressureAngle = input.PressureAngleDeg,
-            Addendum = input.HarmonicCoeff,
-            Dedendum = input.ProfileShift,
-            FaceWidth = input.RootRoundingR,
+            Teeth1 = input.Gear1.Z,
+            Teeth2 = input.Gear2.Z,
+            Module = input.NormalModule,
+            PressureAngle = input.AlphaN,
+            Addendum = input.HaStar,
+            Dedendum = input.CStar,
+            FaceWidth = input.RhoFp,
             ProfileShift1 = input.RootFilletProfile ? 1 : 0,
-            ProfileShift2 = input.AutomaticDesignNeeded ? 1 : 0,
-            Power = input.CenterDistance,
-            Speed = input.ManualProfileShift,
+            ProfileShift2 = input.AMode == CenterDistanceMode.ExactA ? 1 : 0,
+            Power = input.ExactA ?? 0,
+            Speed = input.Gear1.X + input.Gear2.X,
             ToothRootRadius = input.NonCorrectedCenterDistance,
-            ToothTipRadius = input.HelixAngleDeg,
+            ToothTipRadius = input.Beta,
             TwistDirection = input.TwistDirection
         };
 
@@ -122,7 +122,7 @@ public class GearGeometryService
         // both gears.
         if (status != 0)
         {
-            throw new System.InvalidOperationException($"齿数 ({input.Gear1.Teeth}, {input.Gear2.Teeth}) 缺齿干涉: 建议 ({errorScales}, {errorScales}) 或者更大。\n对应的相位修调: 请相应增大 A0。");
+            throw new System.InvalidOperationException($"齿数 ({input.Gear1.Z}, {input.Gear2.Z}) 缺齿干涉: 建议 ({errorScales}, {errorScales}) 或者更大。\n对应的相位修调: 请相应增大 A0。");
         }
 
         return new GearPairResult
