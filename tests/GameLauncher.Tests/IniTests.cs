@@ -30,5 +30,26 @@ namespace GameLauncher.Tests
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void Save_OnANewFileKeepsKeysOutsideSectionsOutOfThem()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                var ini = new Ini(file);
+                ini.WriteValue("package", "launcher", "Other");
+                ini.WriteValue("top", "1");
+                ini.Save();
+
+                var reloaded = new Ini(file);
+                Assert.Equal("1", reloaded.GetValue("top"));
+                Assert.Equal("", reloaded.GetValue("top", "launcher"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }

@@ -16,11 +16,13 @@ namespace GameLauncher.Common
     {
         /// <summary>
         /// Maps section to key to value, and section names are matched case-insensitively. Keys
-        /// before the first header live in the "" section.
+        /// before the first header live in the "" section, which comes first, as Save writes it
+        /// without a header.
         /// </summary>
         private string file;
         private Dictionary<string, Dictionary<string, string>> ini
-            = new Dictionary<string, Dictionary<string, string>>(StringComparer.InvariantCultureIgnoreCase);
+            = new Dictionary<string, Dictionary<string, string>>(StringComparer.InvariantCultureIgnoreCase)
+            { [""] = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase) };
 
         public Ini(string file)
         {
