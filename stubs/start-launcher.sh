@@ -15,7 +15,7 @@ trap 'kill $server 2>/dev/null || true' EXIT
 sleep 1
 
 export MONO_IOMAP=all
-launcher=002_GameLauncher/bin/Debug/net48/GameLauncher.exe
+launcher=GameLauncher/bin/Debug/net48/GameLauncher.exe
 if [ -z "${DISPLAY:-}" ]; then
     xvfb-run -a -s "-screen 0 1400x1000x24" mono "$launcher" "$@"
 else
