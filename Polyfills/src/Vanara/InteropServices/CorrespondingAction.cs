@@ -2,7 +2,7 @@ namespace Vanara.InteropServices
 {
 	/// <summary>Flags that indicate the nature of a corresponding %Get/Set method calls.</summary>
 	[System.Flags]
-	public enum CorrepsondingAction
+	public enum CorrespondingAction
 	{
 		/// <summary>Nothing</summary>
 		None = 0x0000,
