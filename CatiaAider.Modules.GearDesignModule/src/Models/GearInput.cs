@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace CatiaAider.Modules.GearDesignModule.Models
 {
     /// <summary>
@@ -15,9 +13,7 @@ namespace CatiaAider.Modules.GearDesignModule.Models
         /// <summary>잇수 Z</summary>
         public int Z
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get => _z;
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set => _z = value;
         }
 
@@ -25,9 +21,7 @@ namespace CatiaAider.Modules.GearDesignModule.Models
         /// <summary>전위계수 X</summary>
         public double X
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get => _x;
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set => _x = value;
         }
 
@@ -35,9 +29,7 @@ namespace CatiaAider.Modules.GearDesignModule.Models
         /// <summary>폭 B</summary>
         public double B
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get => _b;
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set => _b = value;
         }
 
@@ -48,9 +40,7 @@ namespace CatiaAider.Modules.GearDesignModule.Models
         /// <summary>회전량 ("360 deg" 형식)</summary>
         public string Rotation
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get => _rotation;
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set => _rotation = value;
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -102,7 +101,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
             internal static extern void FreePointBuffer(nint points);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static SlotProfile FromNative(in NativeSlotProfile native)
         {
             return new SlotProfile(
@@ -114,7 +112,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
                 FilletFromNative(native.FilletCCW));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static FilletArc FilletFromNative(in NativeFilletArc native)
         {
             // A missing fillet becomes null, so FilletCW and FilletCCW on the result may be null.
@@ -130,7 +127,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
         /// 라운드 필릿이 적용된 슬롯 윤곽을 .NET 측 SlotProfile 형태로 변환한다 (네이티브 엔진 사용).
         /// err != 0 이면 null.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static SlotProfile BuildSlotProfile(
             double mn, int z, double x, double haStar, double cStar,
             double alphaNRad, double phi,
@@ -167,7 +163,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
         /// 내치차(링기어) 한 치 간격 윤곽.
         /// err != 0 이면 null.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static SlotProfile BuildInternalSpaceProfile(
             double mn, int z, double x, double haStar, double cStar,
             double alphaNRad, double phi,
@@ -196,7 +191,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
         /// 기어 외곽 폴리라인 (x, y).
         /// internalRing=true 이면 링기어 내측 치형. 무효 시 null.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<(double x, double y)> BuildGearOutlinePoints(
             double mn, int z, double x, double haStar, double cStar,
             double alphaNRad, double delta, bool internalRing,
@@ -222,7 +216,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static (double x, double y)[] ReadPointArray(nint ptr, int count)
         {
             // An empty array, not null, so SlotProfile flank lists built from native data are
@@ -241,7 +234,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
             return points;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<(double x, double y)> ReadPointList(nint ptr, int count)
         {
             var points = new List<(double, double)>(count);
@@ -254,7 +246,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
             return points;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void LogNativeError(int err, StringBuilder message)
         {
             // Debug.WriteLine is compiled out of release builds, so there the message is dropped

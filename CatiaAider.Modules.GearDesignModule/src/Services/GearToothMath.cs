@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace CatiaAider.Modules.GearDesignModule.Services
 {
     public static partial class GearToothMath
     {
         /// <summary>inv α = tan α − α</summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double Inv(double alpha)
         {
             // Alpha is in radians. Example: 20° = 0.349066 rad gives 0.363970 − 0.349066 =
@@ -19,7 +17,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
         /// 기초원이 주어졌을 때 인볼류트 위의 한 점.
         /// r = Rb/cos α, θ = inv(α) = tan α − α.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InvolutePoint(double rb, double alpha, out double r, out double theta)
         {
             // Valid for alpha in [0, π/2); cos approaches 0 near π/2, so r grows without bound.
@@ -28,7 +25,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
         }
 
         /// <summary>원하는 r 에 대한 θ</summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double InvoluteThetaAtRadius(double rb, double r)
         {
             // Radii at or inside the base circle map to the involute start, which also keeps rb /
@@ -39,7 +35,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
             return Math.Tan(alpha) - alpha;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static IEnumerable<(double r, double theta)> ArcPoints(double startTheta, double endTheta, double radius, int arcSegments)
         {
             // Yields arcSegments + 1 points with both endpoints included; the angle is
@@ -52,7 +47,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
         }
 
         /// <summary>Base→Tip 인볼류트 위의 이산 점 (r, θ)</summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static (double r, double theta)[] InvolutePoints(double rb, double ra, int segments = 20)
         {
             // At least one segment, so the result always has two or more points. Steps are equal
@@ -69,7 +63,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
         }
 
         /// <summary>극좌표 → 데카르트(x, y)</summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static (double x, double y) ToCartesian(double r, double theta)
         {
             // Theta in radians, measured counterclockwise from +x.
@@ -96,7 +89,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
             private readonly FilletArc _filletCW;
             private readonly FilletArc _filletCCW;
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             internal SlotProfile(
                 IReadOnlyList<(double, double)> flankCW, IReadOnlyList<(double, double)> flankCCW,
                 double tipRadius, double tipStartTheta, double tipEndTheta,
@@ -118,68 +110,57 @@ namespace CatiaAider.Modules.GearDesignModule.Services
 
             public IReadOnlyList<(double, double)> FlankCW
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _flankCW;
             }
 
             public IReadOnlyList<(double, double)> FlankCCW
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _flankCCW;
             }
 
             public double TipRadius
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _tipRadius;
             }
 
             public double TipStartTheta
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _tipStartTheta;
             }
 
             public double TipEndTheta
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _tipEndTheta;
             }
 
             public double RootRadius
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _rootRadius;
             }
 
             public double RootStartTheta
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _rootStartTheta;
             }
 
             public double RootEndTheta
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _rootEndTheta;
             }
 
             public FilletArc FilletCW
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _filletCW;
             }
 
             public FilletArc FilletCCW
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _filletCCW;
             }
 
             /// <summary>잇면 CW → 이끝원 호 → 잇면 CCW(역순) → 이뿌리원 호 순의 닫힌 윤곽</summary>
             public IEnumerable<(double, double)> ClosedLoop
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     // Evaluated lazily on each enumeration. Fillet arcs are not part of this
@@ -212,7 +193,6 @@ namespace CatiaAider.Modules.GearDesignModule.Services
             private readonly (double, double) _firstTangent;
             private readonly (double, double) _lastTangent;
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             internal FilletArc(double centerR, double centerTheta, double rho,
                 double createStartAngle, double createEndAngle,
                 (double, double) firstTangent, (double, double) lastTangent)
@@ -228,48 +208,40 @@ namespace CatiaAider.Modules.GearDesignModule.Services
 
             public double CenterR
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _centerR;
             }
 
             public double CenterTheta
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _centerTheta;
             }
 
             public double Rho
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _rho;
             }
 
             public double CreateStartAngle
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _createStartAngle;
             }
 
             public double CreateEndAngle
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _createEndAngle;
             }
 
             public (double, double) FirstTangent
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _firstTangent;
             }
 
             public (double, double) LastTangent
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get => _lastTangent;
             }
 
             /// <summary>원호를 segments 등분한 데카르트 점 목록</summary>
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public List<(double, double)> SampleOutlinePoints(int segments)
             {
                 // At least one segment, giving n + 1 points with both ends. Example: center (10,
