@@ -253,20 +253,20 @@ void FreePointBuffer(NativePoint *points)
     free(points);
 }
 
-/* Field names as GearGeometryService declares them; the comments give what it puts in them. */
+/* Field names as GearGeometryService declares them. */
 typedef struct {
     int32_t Teeth1, Teeth2;
     double Module;          /* mn */
     double PressureAngle;   /* alpha_n */
     double Addendum;        /* ha* */
     double Dedendum;        /* c* */
-    double FaceWidth;       /* rho_fP */
-    int32_t ProfileShift1;  /* root fillet profile flag */
-    int32_t ProfileShift2;  /* 1: the centre distance is given and the shift sum follows from it */
-    double Power;           /* centre distance a, when given */
-    double Speed;           /* sum of the profile shifts, when a is not given */
-    double ToothRootRadius; /* non-corrected centre distance */
-    double ToothTipRadius;  /* beta */
+    double RootRoundingRadius;
+    int32_t RootFilletProfile;
+    int32_t ExactCenterDistance; /* 1: the centre distance is given and the shift sum follows from it */
+    double CenterDistance;
+    double ProfileShiftSum; /* when the centre distance is not given */
+    double NonCorrectedCenterDistance;
+    double HelixAngle;      /* beta */
     int32_t TwistDirection;
     double Tolerance;
 } NativeGearInput;
@@ -307,7 +307,7 @@ int CalculateGearPairGeometry(const NativeGearInput *in, NativePairResult *out, 
                               uint16_t *error, int errorCapacity)
 {
     const double deg = M_PI / 180.0;
-    double an = in->PressureAngle * deg, beta = in->ToothTipRadius * deg;
+    double an = in->PressureAngle * deg, beta = in->HelixAngle * deg;
     double mt = in->Module / cos(beta);
     double at = atan(tan(an) / cos(beta));
     double zSum = in->Teeth1 + in->Teeth2;
@@ -316,13 +316,13 @@ int CalculateGearPairGeometry(const NativeGearInput *in, NativePairResult *out, 
     *errorScales = 0;
     if (!(in->Module > 0) || in->Teeth1 < 1 || in->Teeth2 < 1)
         return fail(error, errorCapacity, GEAR_INVALID_INPUT, "mn and both tooth counts must be positive");
-    if (in->ProfileShift2) {
-        if (!(in->Power > a0 * cos(at)))
+    if (in->ExactCenterDistance) {
+        if (!(in->CenterDistance > a0 * cos(at)))
             return fail(error, errorCapacity, GEAR_INVALID_INPUT, "centre distance is too small");
-        awt = acos(a0 * cos(at) / in->Power);
+        awt = acos(a0 * cos(at) / in->CenterDistance);
         xSum = (inv(awt) - inv(at)) * zSum / (2.0 * tan(an));
     } else {
-        xSum = in->Speed;
+        xSum = in->ProfileShiftSum;
         double target = inv(at) + 2.0 * xSum * tan(an) / zSum;
         awt = at;
         for (int i = 0; i < 50; i++)

@@ -37,13 +37,13 @@ public class GearGeometryService
         public double PressureAngle;
         public double Addendum;
         public double Dedendum;
-        public double FaceWidth;
-        public int ProfileShift1;
-        public int ProfileShift2;
-        public double Power;
-        public double Speed;
-        public double ToothRootRadius;
-        public double ToothTipRadius;
+        public double RootRoundingRadius;
+        public int RootFilletProfile;
+        public int ExactCenterDistance;
+        public double CenterDistance;
+        public double ProfileShiftSum;
+        public double NonCorrectedCenterDistance;
+        public double HelixAngle;
         public int TwistDirection;
         public double Tolerance;
     }
@@ -103,13 +103,13 @@ public class GearGeometryService
             PressureAngle = input.AlphaN,
             Addendum = input.HaStar,
             Dedendum = input.CStar,
-            FaceWidth = input.RhoFp,
-            ProfileShift1 = input.RootFilletProfile ? 1 : 0,
-            ProfileShift2 = input.AMode == CenterDistanceMode.ExactA ? 1 : 0,
-            Power = input.ExactA ?? 0,
-            Speed = input.Gear1.X + input.Gear2.X,
-            ToothRootRadius = input.NonCorrectedCenterDistance,
-            ToothTipRadius = input.Beta,
+            RootRoundingRadius = input.RhoFp,
+            RootFilletProfile = input.RootFilletProfile ? 1 : 0,
+            ExactCenterDistance = input.AMode == CenterDistanceMode.ExactA ? 1 : 0,
+            CenterDistance = input.ExactA ?? 0,
+            ProfileShiftSum = input.Gear1.X + input.Gear2.X,
+            NonCorrectedCenterDistance = input.NonCorrectedCenterDistance,
+            HelixAngle = input.Beta,
             TwistDirection = input.TwistDirection
         };
 
@@ -122,7 +122,7 @@ public class GearGeometryService
         // both gears.
         if (status != 0)
         {
-            throw new System.InvalidOperationException($"齿数 ({input.Gear1.Z}, {input.Gear2.Z}) 缺齿干涉: 建议 ({errorScales}, {errorScales}) 或者更大。\n对应的相位修调: 请相应增大 A0。");
+            throw new InvalidOperationException($"齿数 ({input.Gear1.Z}, {input.Gear2.Z}) 缺齿干涉: 建议 ({errorScales}, {errorScales}) 或者更大。\n对应的相位修调: 请相应增大 A0。");
         }
 
         return new GearPairResult
