@@ -422,14 +422,14 @@ namespace GameLauncher
             float footerStatsTextEmPx = Math.Clamp(cy(24) / 2.67f, 8.25f, 9.75f);
             float footerServerTextEmPx = footerStatsTextEmPx;
 
-            var statPalette = Color.FromArgb(74, 222, 128);
-            var serverTriad = Color.FromArgb(75, 85, 99);
+            var statusColor = Color.FromArgb(74, 222, 128);
+            var serverColor = Color.FromArgb(75, 85, 99);
 
             _labOnline = new Label
             {
                 Parent = _footerPanel,
                 AutoSize = true,
-                ForeColor = statPalette,
+                ForeColor = statusColor,
                 Font = new Font("Courier New", footerStatsTextEmPx, FontStyle.Bold, GraphicsUnit.Pixel),
                 BackColor = Color.Transparent,
                 Text = "",
@@ -441,7 +441,7 @@ namespace GameLauncher
                 Parent = _footerPanel,
                 AutoSize = true,
                 Anchor = AnchorStyles.None,
-                ForeColor = serverTriad,
+                ForeColor = serverColor,
                 Font = new Font("Courier New", footerServerTextEmPx, FontStyle.Regular, GraphicsUnit.Pixel),
                 BackColor = Color.Transparent,
                 Text = "SERVER: CN-1 [STABLE]",
@@ -452,8 +452,8 @@ namespace GameLauncher
             // read by RefreshFooterStatusText. The visible status line is _labOnline.
             label1.Parent = _footerPanel;
             labStats.Parent = _footerPanel;
-            label1.ForeColor = statPalette;
-            labStats.ForeColor = statPalette;
+            label1.ForeColor = statusColor;
+            labStats.ForeColor = statusColor;
             label1.BackColor = Color.Transparent;
             labStats.BackColor = Color.Transparent;
             label1.AutoSize = true;
@@ -926,9 +926,9 @@ namespace GameLauncher
             {
                 // _right and _bottom are raised only when they are parented. Otherwise this call
                 // only raises panel_chanelSelect and the caption chrome.
-                if (_right is { IsDisposed: false } rightFx && rightFx.Parent is not null)
+                if (_right is { IsDisposed: false } right && right.Parent is not null)
                 {
-                    rightFx.BringToFront();
+                    right.BringToFront();
                     if (_bottom is { IsDisposed: false } bot)
                         bot.BringToFront();
                 }
@@ -1086,27 +1086,27 @@ namespace GameLauncher
 
             // This is the same logo-square formula as in the skin build, so resizing keeps the
             // header geometry consistent.
-            int pad = Math.Min(
+            int logoBox = Math.Min(
                 _scaleY(128),
                 Math.Min(_scaleX(128), Math.Max(_scaleX(64), hpw / 4)));
-            pad = Math.Min(pad, hph - _scaleY(8));
+            logoBox = Math.Min(logoBox, hph - _scaleY(8));
 
             if (_logoBoxPanel is { } logoSq)
             {
-                logoSq.Size = new Size(pad, pad);
-                logoSq.Location = new Point(_scaleX(10), (hph - pad) / 2);
+                logoSq.Size = new Size(logoBox, logoBox);
+                logoSq.Location = new Point(_scaleX(10), (hph - logoBox) / 2);
             }
 
-            int titleLeft = _scaleX(10) + pad + _scaleX(12);
+            int titleLeft = _scaleX(10) + logoBox + _scaleX(12);
             int titleH = _scaleY(60);
-            int y120 = Math.Max(_scaleY(8), (hph - titleH) / 2);
+            int titleY = Math.Max(_scaleY(8), (hph - titleH) / 2);
             int maxTitleW = Math.Max(_scaleX(140), hpw - titleLeft - _scaleX(10));
             // Only the visible header title is positioned. The image and the fallback label share
             // the same slot to the right of the logo.
             if (_title is { Visible: true } pictureTitle)
             {
                 pictureTitle.Size = new Size(maxTitleW, titleH);
-                pictureTitle.Location = new Point(titleLeft, y120);
+                pictureTitle.Location = new Point(titleLeft, titleY);
             }
 
             if (_fallbackHeaderTitle is { } fb && fb.Visible)
@@ -1263,7 +1263,6 @@ namespace GameLauncher
             // Row width leaves room for a vertical scrollbar, so long lists do not cause a
             // horizontal scrollbar. The minimum width is 40 px.
             int innerW = Math.Max(40, _newsFlow.ClientSize.Width - SystemInformation.VerticalScrollBarWidth - 4);
-            int wrap = innerW;
 
             // Both a null result and an empty list show the placeholder, and layout is resumed
             // before the early return.
@@ -1283,7 +1282,7 @@ namespace GameLauncher
             }
 
             foreach (var log in items)
-                _newsFlow.Controls.Add(BuildNoticeRow(log, wrap));
+                _newsFlow.Controls.Add(BuildNoticeRow(log, innerW));
 
             _newsFlow.ResumeLayout();
         }
