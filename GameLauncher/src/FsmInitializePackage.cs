@@ -135,7 +135,7 @@ internal class FsmInitializePackage : IStateNode
 		}
 	}
 
-	private async Task LogInitializeWatchdog(YooAsset.InitializationOperation operation)
+	private async Task LogInitializeWatchdog(InitializationOperation operation)
 	{
 		try
 		{

@@ -48,7 +48,7 @@ namespace CatiaAider.Modules.GearDesignModule.Models
         /// <summary>
         /// Góc <c>Aat</c>.
         /// </summary>
-        public double ArcAngleTooth { get; set; }
+        public double TipPressureAngle { get; set; }
 
         /// <summary>
         /// Giá trị <c>sh</c>.
@@ -73,11 +73,11 @@ namespace CatiaAider.Modules.GearDesignModule.Models
         /// <summary>
         /// Số răng đo pháp tuyến <c>K</c>.
         /// </summary>
-        public int ArcCount { get; set; }
+        public int SpanTeethCount { get; set; }
 
         /// <summary>
         /// Kích thước đo <c>Wk</c>.
         /// </summary>
-        public double WorkingDiameter { get; set; }
+        public double SpanMeasurement { get; set; }
     }
 }

@@ -160,13 +160,13 @@ public class GearGeometryService
             Addendum = native.AddendumHeight,
             Dedendum = native.DedendumHeight,
             ToothHeight = native.ToothHeight,
-            ArcAngleTooth = native.TipPressureAngle,
+            TipPressureAngle = native.TipPressureAngle,
             ProfileShift = native.ToothThickness,
             HeightOffset = native.BaseHeight,
             ChordThickness = native.ChordThickness,
             ChordHeight = native.ChordHeight,
-            ArcCount = native.SpanTeethCount,
-            WorkingDiameter = native.SpanMeasurement
+            SpanTeethCount = native.SpanTeethCount,
+            SpanMeasurement = native.SpanMeasurement
         };
     }
 
